@@ -1,0 +1,40 @@
+using System.IO;
+using System.Windows;
+using System.Windows.Documents;
+
+namespace Player
+{
+    namespace DataClasses
+    {
+        /// <summary>
+        /// Summary description for test question text
+        /// </summary>
+        public class DocumentHolder
+        {
+
+            /// <summary>
+            /// GetDocument always hands out this same instance, so callers share and can edit it.
+            /// </summary>
+            private FlowDocument document = new FlowDocument();
+
+            /* setter */
+            public void SetDocument(FlowDocument doc)
+            {
+                TextRange sourceRange = new TextRange(doc.ContentStart, doc.ContentEnd);
+                MemoryStream stream = new MemoryStream();
+                System.Windows.Markup.XamlWriter.Save(sourceRange, stream);
+                sourceRange.Save(stream, DataFormats.XamlPackage);
+                // Target range sits at the end of the held document, so each call appends rather
+                // than replacing earlier content.
+                TextRange targetRange = new TextRange(document.ContentEnd, document.ContentEnd);
+                targetRange.Load(stream, DataFormats.XamlPackage);
+            }
+
+            /* getter */
+            public FlowDocument GetDocument()
+            {
+                return document;
+            }
+        }
+    }
+}
