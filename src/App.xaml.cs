@@ -23,20 +23,21 @@ namespace Player
 
     #region // Data
 
-    public bool IsRegistered = false;
+    public bool isStartedExam = false;
 
     public AppState CurrentState = AppState.Running;
     public int CurrentIndex = -1;
-    public Test session = new Test();
-    public TestLoader client = new TestLoader();
+    public Test CurrentTest = new Test();
+    public TestLoader dataExam = new TestLoader();
     public string serviceToken = UtilityHelpers.DecryptString("FPm9nqa6XHjrn/NfFwzIxWZRXIDzBxI0+WQv558lMmM=");
 
-    public DispatcherTimer refreshTimer = new DispatcherTimer();
+    public DispatcherTimer timer = new DispatcherTimer();
 
     public DataSettings dataSettings = new DataSettings();
-    public string commandLine = "";
-    public ObservableCollection<Question2> listItems = new ObservableCollection<Question2>();
-    public ObservableCollection<Question2> archivedItems = new ObservableCollection<Question2>();
+    public string _lastSelectedExamPath = "";
+    public string ExecutablePath = System.Reflection.Assembly.GetEntryAssembly().Location;
+    public ObservableCollection<Question2> examQuestions = new ObservableCollection<Question2>();
+    public ObservableCollection<Question2> dataInterestingQuestions = new ObservableCollection<Question2>();
 
     #endregion
 
@@ -51,10 +52,10 @@ namespace Player
       {
         foreach (string one_arg in e.Args)
         {
-          commandLine += one_arg + " ";
+          _lastSelectedExamPath += one_arg + " ";
         }
 
-        commandLine = commandLine.Trim();
+        _lastSelectedExamPath = _lastSelectedExamPath.Trim();
       }
       #endregion
 

@@ -18,12 +18,15 @@ namespace Player
             private FlowDocument document = new FlowDocument();
 
             /* setter */
-            public void SetDocument(FlowDocument doc)
+            public void set(FlowDocument doc)
             {
                 TextRange sourceRange = new TextRange(doc.ContentStart, doc.ContentEnd);
                 MemoryStream stream = new MemoryStream();
                 System.Windows.Markup.XamlWriter.Save(sourceRange, stream);
+                long packageStart = stream.Position;
                 sourceRange.Save(stream, DataFormats.XamlPackage);
+                // The package is read back from where it was written.
+                stream.Position = packageStart;
                 // Target range sits at the end of the held document, so each call appends rather
                 // than replacing earlier content.
                 TextRange targetRange = new TextRange(document.ContentEnd, document.ContentEnd);
@@ -31,7 +34,7 @@ namespace Player
             }
 
             /* getter */
-            public FlowDocument GetDocument()
+            public FlowDocument get()
             {
                 return document;
             }

@@ -108,7 +108,7 @@ namespace Player
 			if ("" == licenseChecker1.licenseData)
 			{
 				// Sprawdź warunek
-				if (0 <= (DateTime.Now - CurrentApp.GetBuildDate()).Days)
+				if (0 <= (DateTime.Now - CurrentApp.GetInstallTime()).Days)
 				{
 					// Utwórz obiekt
 					LicenseDialog licenseDialog = new LicenseDialog();
@@ -132,7 +132,7 @@ namespace Player
 						ActivateButton.separator.Visibility = Visibility.Visible;
 
 						// Ustal parametr
-						CurrentApp._elapsedDays = 5;
+						CurrentApp.CurrentIndex = 5;
 					}
 					else
 					{
@@ -262,14 +262,14 @@ namespace Player
 			loadCommands();
 
 			// Utwórz zmienną
-			string titleWindow = ("" != CurrentApp.dataExamVersion.number.Trim() ?
-				CurrentApp.dataExamVersion.number + Player.ServiceClasses.UtilityHelpers.DecryptString("bJfqit/F66Q=") : "") +
-				CurrentApp.dataExamVersion.name;
+			string titleWindow = ("" != CurrentApp.CurrentTest.number.Trim() ?
+				CurrentApp.CurrentTest.number + Player.ServiceClasses.UtilityHelpers.DecryptString("bJfqit/F66Q=") : "") +
+				CurrentApp.CurrentTest.name;
 			// Ustal parametr
 			Title = titleWindow;
 
 			// Sprawdź warunek
-			if ("" != CurrentApp.dataExamVersion.shortDescription)
+			if ("" != CurrentApp.CurrentTest.shortDescription)
 				// Wyświetl informację
 				showIntroduction();
 			else
@@ -284,11 +284,11 @@ namespace Player
 			DescriptionBorder.Visibility = Visibility.Visible;
 
 			// Sprawdź warunek
-			if (TestType.TYPE_QUESTION_ANSWER == CurrentApp.dataExamVersion.testType)
+			if (TestType.TYPE_QUESTION_ANSWER == CurrentApp.CurrentTest.testType)
 			{
 				// Ustal wartość
 				Player.ServiceClasses.UtilityHelpers.SetRichTextContent(
-					DescriptionRichText, CurrentApp.dataExamVersion.description, null);
+					DescriptionRichText, CurrentApp.CurrentTest.description, null);
 				// Obsłuż elementy dokumentu
 				handleBlocksDocumentForRichtextbox(DescriptionRichText);
 			}
@@ -297,7 +297,7 @@ namespace Player
 				// Ustal wartość
 				Player.ServiceClasses.UtilityHelpers.SetRichTextContent(
 					DescriptionRichText, UtilityHelpers.ConvertHtmlToXamlTrimmed(
-					CurrentApp.dataExamVersion.description), DataFormats.Xaml);
+					CurrentApp.CurrentTest.description), DataFormats.Xaml);
 				// Obsłuż elementy dokumentu
 				handleBlocksDocumentForRichtextbox(DescriptionRichText);
 			}
@@ -324,14 +324,16 @@ namespace Player
 			ExamSelectionView.Visibility = Visibility.Visible;
 
 			// Ustal wartość
-			ExamSelectionView.listExams.ItemsSource = CurrentApp.dataExamVersion.exams;
+			ExamSelectionView.examComboBox.ItemsSource = CurrentApp.CurrentTest.exams;
 			// Ustal wartość
-			ExamSelectionView.listExams.SelectedIndex = 0;
+			ExamSelectionView.examComboBox.SelectedIndex = 0;
+			// Ustal wartość
+			ExamSelectionView.sectionListBox.ItemsSource = CurrentApp.CurrentTest.sections;
 			// Ustal parametr
 			ExamSelectionView.checkIsTimerOn.IsChecked = CurrentApp.dataSettings.isTimerOn;
 			// Ustal wartość
 			ExamSelectionView.gridComboBoxTimeLimitSelection.ItemsSource =
-				CurrentApp.dataExamVersion.timeLimitSelectionMinutesOnExam;
+				CurrentApp.CurrentTest.timeLimitSelectionMinutesOnExam;
 		}
 
 		// Zdefiniuj metodę - sprawdzenia dostępności aktualizacji
@@ -485,10 +487,10 @@ namespace Player
 			SetActiveQuestion(0);
 
 			// Sprawdź warunek
-			if (0 < CurrentApp.dataExamVersion.timeLimitMinutes && CurrentApp.dataSettings.isTimerOn)
+			if (0 < CurrentApp.CurrentTest.timeLimitMinutes && CurrentApp.dataSettings.isTimerOn)
 			{
 				// Ustal czas
-				ExamTimer.timeToEnd = CurrentApp.dataExamVersion.timeLimitMinutes * 60;
+				ExamTimer.timeToEnd = CurrentApp.CurrentTest.timeLimitMinutes * 60;
 				// Uruchom zegar
 				CurrentApp.timer.Start();
 			}
@@ -642,7 +644,7 @@ namespace Player
 			ResetQuestionViews();
 
 			// Sprawdź warunek
-			if (TestType.TYPE_QUESTION_ANSWER == CurrentApp.dataExamVersion.testType)
+			if (TestType.TYPE_QUESTION_ANSWER == CurrentApp.CurrentTest.testType)
 			{
 				// Ustal wartość
 				Player.ServiceClasses.UtilityHelpers.SetRichTextContent(
@@ -696,7 +698,7 @@ namespace Player
 					examAnswer.clear();
 
 					// Sprawdź warunek
-					if (TestType.TYPE_QUESTION_ANSWER == CurrentApp.dataExamVersion.testType)
+					if (TestType.TYPE_QUESTION_ANSWER == CurrentApp.CurrentTest.testType)
 					{
 						// Ustal wartość
 						Player.ServiceClasses.UtilityHelpers.SetRichTextContent(
@@ -716,7 +718,7 @@ namespace Player
 
 					// Ustal wartość
 					examAnswer.textDummyAnswer.Text =
-						CurrentApp.charToValueDataDummyAnswers[AnswersPanel.Children.Count].ToString();
+						CurrentApp.serviceToken[AnswersPanel.Children.Count].ToString();
 					// Ustal wartość
 					examAnswer.gridExamQuestion.Tag = currentQuestion;
 
@@ -789,7 +791,7 @@ namespace Player
 			MarkCheckBox.Unchecked += checkboxInteresting_Unchecked;
 
 			// Sprawdź warunek klauzuli
-			if (CurrentApp.examState == App.ExamState.Practice)
+			if (CurrentApp.CurrentState == App.AppState.Running)
 			{
 				// Sprawdź warunek
 				if (currentQuestion.type ==
@@ -834,7 +836,7 @@ namespace Player
 					ExplanationViewer.textAnswers.Text = currentQuestion.rightAnswers;
 
 				// Sprawdź warunek
-				if (TestType.TYPE_QUESTION_ANSWER == CurrentApp.dataExamVersion.testType)
+				if (TestType.TYPE_QUESTION_ANSWER == CurrentApp.CurrentTest.testType)
 				{
 					// Ukaż przycisk
 					ExplanationButton.Visibility = Visibility.Visible;
@@ -988,7 +990,7 @@ namespace Player
 
 				// Przejdź przez wszystkie obrazki
 				foreach (ContentImage imageFromDataExam in
-					CurrentApp.dataExamVersion.contentImages)
+					CurrentApp.CurrentTest.contentImages)
 				{
 					// Sprawdź warunek całości wyrażenia
 					if (imageFromDataExam.imageName == imageNameTextClean)
@@ -1087,7 +1089,7 @@ namespace Player
 
 								// Odczytaj dane
 								foreach (ContentImage imageFromDataExam in
-									CurrentApp.dataExamVersion.contentImages)
+									CurrentApp.CurrentTest.contentImages)
 								{
 									// Sprawdź warunek całości wyrażenia
 									if (imageFromDataExam.imageName == valueToCheck)
@@ -1270,6 +1272,8 @@ namespace Player
 		// Zdefiniuj metodę - obsługi akcji
 		public void OnPauseClick(object sender, RoutedEventArgs e)
 		{
+			// Zapamiętaj, czy zegar działał
+			bool wasTimerRunning = CurrentApp.timer.IsEnabled;
 			// Zatrzymaj zegar
 			CurrentApp.timer.Stop();
 			// Wyświetl zawartość okna
@@ -1279,8 +1283,9 @@ namespace Player
 				Player.Properties.Resources.Text_Paused, MessageBoxButton.OK, MessageBoxImage.Asterisk);
 			// Ukryj zawartość okna
 			PauseOverlay.Visibility = Visibility.Collapsed;
-			// Uruchom zegar
-			CurrentApp.timer.Start();
+			// Uruchom zegar, jeśli działał
+			if (wasTimerRunning)
+				CurrentApp.timer.Start();
 		}
 
 		// Zdefiniuj metodę - obsługi akcji
@@ -1449,7 +1454,7 @@ namespace Player
 			// Sprawdź warunek
 			if (CurrentApp.isStartedExam &&
 				QuestionListOverlay.Visibility == Visibility.Collapsed &&
-				CurrentApp.examState == App.ExamState.Practice)
+				CurrentApp.CurrentState == App.AppState.Running)
 			{
 				// Sprawdź warunek
 				if (ExplanationViewer.Visibility == Visibility.Visible)

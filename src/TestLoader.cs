@@ -41,7 +41,7 @@ namespace Player {
         }
         public DataClasses.Answer CreateAnswer(string answerText, int questionId) { return new DataClasses.Answer { id = NextAnswerId, answer = string.Empty, questionId = questionId, }; }
         #endregion
-        public void LoadTestFileAsync(string fileName) {
+        public void LoadDataFromFile(string fileName) {
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(LoadWorker_DoWork);
             worker.WorkerReportsProgress = true;
@@ -60,7 +60,7 @@ namespace Player {
             if (CurrentApp.CurrentTest.passingScore <= 100) CurrentApp.CurrentTest.passingScore *= 10;
             MainWindow mainWindow = CurrentApp.MainWindow as MainWindow;
             if (e.Cancelled) {
-                MessageBox.Show(Properties.Resources.Text_Failed_To_Load_File + CurrentApp.FileName,
+                MessageBox.Show(Properties.Resources.Text_Failed_To_Load_File + CurrentApp._lastSelectedExamPath,
                     Properties.Resources.AppTitle,
                     MessageBoxButton.OK,
                     MessageBoxImage.Hand);

@@ -63,7 +63,7 @@ namespace Player.Controls
             if (-1 == CurrentApp.CurrentIndex)
             {
                 questionLimit = 0;
-                foreach (DataClasses.Exam examItem in CurrentApp.session.exams)
+                foreach (DataClasses.Exam examItem in CurrentApp.CurrentTest.exams)
                 {
 
                     DataClasses.Exam exam = (DataClasses.Exam)examItem;
@@ -74,8 +74,8 @@ namespace Player.Controls
 
             // Both lists are emptied first, so an empty result still discards the previous
             // session's items.
-            CurrentApp.archivedItems.Clear();
-            CurrentApp.listItems.Clear();
+            CurrentApp.dataInterestingQuestions.Clear();
+            CurrentApp.examQuestions.Clear();
             System.Collections.ObjectModel.ObservableCollection<int> questionNumbers = new System.Collections.ObjectModel.ObservableCollection<int>();
             if (examSelectRadio.IsChecked.Value)
             {
@@ -98,7 +98,7 @@ namespace Player.Controls
 
                     // Only the whole-exam path copies the exam's case study onto its questions.
                     question.examCaseStudy = selectedExam.caseStudy;
-                    CurrentApp.listItems.Add(question);
+                    CurrentApp.examQuestions.Add(question);
                     // Labels run 1..n in insertion order; shuffling later reorders the questions,
                     // not these labels.
                     questionNumbers.Add(questionNumbers.Count + 1);
@@ -108,7 +108,7 @@ namespace Player.Controls
             else
             {
                 int counter = 0;
-                foreach (DataClasses.Exam examItem in CurrentApp.session.exams)
+                foreach (DataClasses.Exam examItem in CurrentApp.CurrentTest.exams)
                 {
 
                     DataClasses.Exam exam = (DataClasses.Exam)examItem;
@@ -131,7 +131,7 @@ namespace Player.Controls
                             counter++;
                             if (counter > questionLimit) continue;
 
-                            CurrentApp.listItems.Add(question);
+                            CurrentApp.examQuestions.Add(question);
                             questionNumbers.Add(questionNumbers.Count + 1);
                         }
                     }
@@ -141,12 +141,12 @@ namespace Player.Controls
             /* randomize questions */
             if (CurrentApp.dataSettings.isRandomQuestions) ServiceClasses.UtilityHelpers.questionsShuffle();
             /* randomize answers */
-            if (CurrentApp.dataSettings.isRandomAnswers) foreach (var question in CurrentApp.listItems)
+            if (CurrentApp.dataSettings.isRandomAnswers) foreach (var question in CurrentApp.examQuestions)
                 {
                     question.answersShuffle();
                 }
             /* if no question generated */
-            if (0 == CurrentApp.listItems.Count) return;
+            if (0 == CurrentApp.examQuestions.Count) return;
 
             /* refresh form */
             MainWindow mainWindow = CurrentApp.MainWindow as MainWindow;

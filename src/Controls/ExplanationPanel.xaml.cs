@@ -9,7 +9,7 @@ namespace Player.Controls
         public ExplanationPanel()
         {
             this.InitializeComponent();
-            documentBox.Tag = 550;
+            textExplanation.Tag = 550;
         }
 
         /// <summary>

@@ -6,6 +6,31 @@ using System;
 
 namespace Player.DataClasses
 {
+    //Тип вопроса: у каждого из трёх видов вопросов есть несколько имён
+    public enum QuestionType
+    {
+        None,
+        //один верный ответ (radio button)
+        singleAnswer,
+        //несколько верных ответов (check box)
+        multipleAnswers,
+        //ответ вводится текстом
+        Question_text,
+        SingleChoice = singleAnswer,
+        MultipleChoice = multipleAnswers,
+        Question_n_of_m = singleAnswer,
+        Question_abcd = multipleAnswers
+    }
+
+    //Тип теста: Version1 - содержимое в RTF, Version2 - в HTML
+    public enum TestType
+    {
+        examsimulation,
+        Version1,
+        Version2,
+        TYPE_QUESTION_ANSWER = Version1
+    }
+
     public class Question2
     {
         public int id { get; set; }
@@ -308,6 +333,8 @@ namespace Player.DataClasses
 
         private ObservableCollection<Section> _sectionsCollection = new ObservableCollection<Section>();
 
+        private ObservableCollection<int> _timeLimitSelectionMinutesOnExam = new ObservableCollection<int>();
+
         #endregion
 
         #region get\set
@@ -374,6 +401,11 @@ namespace Player.DataClasses
         {
             get { return _sectionsCollection; }
             set { _sectionsCollection = value; }
+        }
+        public ObservableCollection<int> timeLimitSelectionMinutesOnExam
+        {
+            get { return _timeLimitSelectionMinutesOnExam; }
+            set { _timeLimitSelectionMinutesOnExam = value; }
         }
         #endregion
 

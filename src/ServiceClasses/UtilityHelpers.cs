@@ -838,11 +838,11 @@ namespace Player.ServiceClasses
         {
             ObservableCollection<DataClasses.Question2> ocTempQuestion_l = new ObservableCollection<DataClasses.Question2>();
             Random random_L = new Random();
-            for (int i = 0; i < UtilityHelpers.CurrentApp.Questions.Count; i++)
+            for (int i = 0; i < UtilityHelpers.CurrentApp.examQuestions.Count; i++)
             {
-                ocTempQuestion_l.Insert(random_L.Next(0, i + 1), UtilityHelpers.CurrentApp.Questions[i]);
+                ocTempQuestion_l.Insert(random_L.Next(0, i + 1), UtilityHelpers.CurrentApp.examQuestions[i]);
             }
-            UtilityHelpers.CurrentApp.Questions = ocTempQuestion_l;
+            UtilityHelpers.CurrentApp.examQuestions = ocTempQuestion_l;
         }
 
 /// <summary>
