@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 
@@ -8,6 +9,12 @@ namespace Player.ServiceClasses.XAML2HTML
     /// </summary>
     public static class HtmlFromXamlConverter
     {
+        private static readonly Dictionary<string, string> htmlTags = new Dictionary<string, string>
+        {
+            { "Paragraph", "P" }, { "Bold", "B" }, { "Italic", "I" }, { "Underline", "U" }, { "Span", "SPAN" },
+            { "ListItem", "LI" }, { "Table", "TABLE" }, { "TableRow", "TR" }, { "TableCell", "TD" }
+        };
+
         /// <summary>
         /// Возвращает документ &lt;HTML&gt;&lt;BODY&gt;...&lt;/BODY&gt;&lt;/HTML&gt;
         /// </summary>
@@ -37,25 +44,17 @@ namespace Player.ServiceClasses.XAML2HTML
                 XmlElement element = node as XmlElement;
                 if (null == element) continue;
 
+                string tag;
+                if (htmlTags.TryGetValue(element.LocalName, out tag))
+                {
+                    WriteElement(html, tag, "", element);
+                    continue;
+                }
+
                 switch (element.LocalName)
                 {
-                    case "Paragraph":
-                        WriteElement(html, "P", "", element);
-                        break;
                     case "Run":
                         WriteElement(html, null, "", element);
-                        break;
-                    case "Bold":
-                        WriteElement(html, "B", "", element);
-                        break;
-                    case "Italic":
-                        WriteElement(html, "I", "", element);
-                        break;
-                    case "Underline":
-                        WriteElement(html, "U", "", element);
-                        break;
-                    case "Span":
-                        WriteElement(html, "SPAN", "", element);
                         break;
                     case "LineBreak":
                         html.Append("<BR>");
@@ -64,18 +63,6 @@ namespace Player.ServiceClasses.XAML2HTML
                         string markerStyle = element.GetAttribute("MarkerStyle");
                         bool isNumbered = "Decimal" == markerStyle || markerStyle.EndsWith("Latin") || markerStyle.EndsWith("Roman");
                         WriteElement(html, isNumbered ? "OL" : "UL", "", element);
-                        break;
-                    case "ListItem":
-                        WriteElement(html, "LI", "", element);
-                        break;
-                    case "Table":
-                        WriteElement(html, "TABLE", "", element);
-                        break;
-                    case "TableRow":
-                        WriteElement(html, "TR", "", element);
-                        break;
-                    case "TableCell":
-                        WriteElement(html, "TD", "", element);
                         break;
                     case "Hyperlink":
                         WriteElement(html, "A", " HREF=\"" + Escape(element.GetAttribute("NavigateUri")) + "\"", element);
