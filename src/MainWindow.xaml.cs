@@ -835,12 +835,12 @@ namespace Player
 					// Ustal parametr
 					ExplanationViewer.textAnswers.Text = currentQuestion.rightAnswers;
 
+				// Ukaż przycisk
+				ExplanationButton.Visibility = Visibility.Visible;
+
 				// Sprawdź warunek
 				if (TestType.TYPE_QUESTION_ANSWER == CurrentApp.CurrentTest.testType)
 				{
-					// Ukaż przycisk
-					ExplanationButton.Visibility = Visibility.Visible;
-
 					// Sprawdź warunek
 					if ("" != currentQuestion.explanation)
 						// Ustal wartość
