@@ -89,7 +89,7 @@ namespace Player
     {
       SystemProfile st = new SystemProfile();
 
-      st.exceptionData = JsonConvert.SerializeObject(e);
+      st.exceptionData = JsonConvert.SerializeObject(e.Exception);
 
       UtilityHelpers.ReportErrorAndExit(st);
     }

@@ -22,7 +22,6 @@ namespace Player
             {
                 TextRange sourceRange = new TextRange(doc.ContentStart, doc.ContentEnd);
                 MemoryStream stream = new MemoryStream();
-                System.Windows.Markup.XamlWriter.Save(sourceRange, stream);
                 long packageStart = stream.Position;
                 sourceRange.Save(stream, DataFormats.XamlPackage);
                 // The package is read back from where it was written.

@@ -1003,8 +1003,9 @@ namespace Player
 					}
 				}
 
+				// Szukaj za bieżącym tagiem (tag bez obrazka zostaje)
 				indexNamePrefixImage = newHtml.IndexOf(
-					"[@_img_");
+					"[@_img_", indexNamePrefixImage + 1);
 			}
 
 			// Zwróć obiekt
@@ -1087,6 +1088,9 @@ namespace Player
 									"_@]",
 									"");
 
+								// Usuń tag (także tag bez obrazka)
+								myTextRange.Text = "";
+
 								// Odczytaj dane
 								foreach (ContentImage imageFromDataExam in
 									CurrentApp.CurrentTest.contentImages)
@@ -1094,8 +1098,6 @@ namespace Player
 									// Sprawdź warunek całości wyrażenia
 									if (imageFromDataExam.imageName == valueToCheck)
 									{
-										// Ustal parametr
-										myTextRange.Text = "";
 										// Utwórz zmienną
 										System.Windows.Controls.Image imageElement =
 											new System.Windows.Controls.Image();
@@ -1136,9 +1138,9 @@ namespace Player
 									}
 								}
 
-								// Odczytaj ponownie element i zawartość akapitu
+								// Odczytaj ponownie element i zawartość akapitu od tego elementu
 								inlineItem = blockParagraph.Inlines.ElementAt(inlineIndex);
-								myTextRange = new TextRange(blockParagraph.ContentStart, blockParagraph.ContentEnd);
+								myTextRange = new TextRange(inlineItem.ContentStart, blockParagraph.ContentEnd);
 							}
 						}
 					}
@@ -1300,10 +1302,10 @@ namespace Player
 		// Zdefiniuj metodę - obsługi akcji
 		private void Window_PreviewKeyUp(object sender, KeyEventArgs e)
 		{
-			// Obsłuż wskazane klawisze
-			if (e.Key == Key.Next)
+			// Obsłuż wskazane klawisze (pytania tylko w trakcie egzaminu)
+			if (e.Key == Key.Next && CurrentApp.isStartedExam)
 				GoToNextQuestion();
-			if (e.Key == Key.Prior)
+			if (e.Key == Key.Prior && CurrentApp.isStartedExam)
 				GoToPrevQuestion();
 			if (e.Key == Key.F1)
 			{

@@ -39,7 +39,7 @@ namespace Player {
             }
             return question;
         }
-        public DataClasses.Answer CreateAnswer(string answerText, int questionId) { return new DataClasses.Answer { id = NextAnswerId, answer = string.Empty, questionId = questionId, }; }
+        public DataClasses.Answer CreateAnswer(string answerText, int questionId) { return new DataClasses.Answer { id = NextAnswerId, answer = answerText, questionId = questionId, }; }
         #endregion
         public void LoadDataFromFile(string fileName) {
             BackgroundWorker worker = new BackgroundWorker();
@@ -59,7 +59,8 @@ namespace Player {
             // scaled by ten; for example, 70 becomes 700.
             if (CurrentApp.CurrentTest.passingScore <= 100) CurrentApp.CurrentTest.passingScore *= 10;
             MainWindow mainWindow = CurrentApp.MainWindow as MainWindow;
-            if (e.Cancelled) {
+            // A load that threw counts as failed, like a cancelled one.
+            if (e.Cancelled || null != e.Error) {
                 MessageBox.Show(Properties.Resources.Text_Failed_To_Load_File + CurrentApp._lastSelectedExamPath,
                     Properties.Resources.AppTitle,
                     MessageBoxButton.OK,
@@ -91,7 +92,11 @@ namespace Player {
             BackgroundWorker worker = sender as BackgroundWorker;
             string filename = e.Argument as string;
             worker.ReportProgress(-1);
-            if (!File.Exists(filename)) worker.CancelAsync();
+            if (!File.Exists(filename)) {
+                worker.CancelAsync();
+                e.Cancel = true;
+                return;
+            }
             worker.ReportProgress(1);
 
             string currentDirectory = Directory.GetCurrentDirectory();
@@ -471,7 +476,7 @@ namespace Player {
 
                                 TextPointer position = item.ContentStart;
                                 TextRange range = new TextRange(position, position.GetNextContextPosition(LogicalDirection.Forward));
-                                new Run(ServiceClasses.UtilityHelpers.DecryptString("QP587NASNtw=") + one_img.imageName + ServiceClasses.UtilityHelpers.DecryptString("ZrGQP28coKg="), position);
+                                range.Text = ServiceClasses.UtilityHelpers.DecryptString("QP587NASNtw=") + one_img.imageName + ServiceClasses.UtilityHelpers.DecryptString("ZrGQP28coKg=");
                             }
                         }
                     }

@@ -174,6 +174,9 @@ namespace Player.DataClasses
 
         #endregion 
 
+        //Один генератор на все вопросы: генераторы, созданные подряд, получают одно и то же начальное значение
+        private static Random random = new Random();
+
         //Перемешиваем варианты ответов и пересчитываем верные ответы
         internal void answersShuffle()
         {
@@ -193,7 +196,6 @@ namespace Player.DataClasses
                 }
 
                 ObservableCollection<Answer> shuffled = new ObservableCollection<Answer>();
-                Random random = new Random();
                 for (int i = 0; i < answers.Count; i++)
                 {
                     // Inserting item i at a random slot from 0 to i builds a random permutation in

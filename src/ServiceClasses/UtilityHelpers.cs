@@ -797,7 +797,7 @@ namespace Player.ServiceClasses
             {
                 if (File.Exists(fileName))
                 {
-                    FileStream fs = File.Open(fileName, FileMode.Open);
+                    FileStream fs = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     size = fs.Length;
                     fs.Close();
                 }
