@@ -71,6 +71,7 @@ namespace Player.ServiceClasses {
 					ExecutableFingerprint = CurrentApp.ExecutablePath + UtilityHelpers.DecryptString("J1KtX8Oo1Y4=");
 					ExecutableFingerprint += UtilityHelpers.getFileSize(CurrentApp.ExecutablePath);
 				} catch (Exception) {
+					ExecutableFingerprint = "";
 				}
 			}
 			var licenseChecker = new LicenseChecker();
