@@ -13,7 +13,7 @@ namespace Player
         {
 
             /// <summary>
-            /// GetDocument always hands out this same instance, so callers share and can edit it.
+            /// get always hands out this same instance, so callers share and can edit it.
             /// </summary>
             private FlowDocument document = new FlowDocument();
 
@@ -22,10 +22,9 @@ namespace Player
             {
                 TextRange sourceRange = new TextRange(doc.ContentStart, doc.ContentEnd);
                 MemoryStream stream = new MemoryStream();
-                long packageStart = stream.Position;
                 sourceRange.Save(stream, DataFormats.XamlPackage);
-                // The package is read back from where it was written.
-                stream.Position = packageStart;
+                // The package is read back from the start.
+                stream.Position = 0;
                 // Target range sits at the end of the held document, so each call appends rather
                 // than replacing earlier content.
                 TextRange targetRange = new TextRange(document.ContentEnd, document.ContentEnd);
