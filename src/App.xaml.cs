@@ -29,7 +29,7 @@ namespace Player
     public int CurrentIndex = -1;
     public Test CurrentTest = new Test();
     public TestLoader dataExam = new TestLoader();
-    public string serviceToken = UtilityHelpers.DecryptString("FPm9nqa6XHjrn/NfFwzIxWZRXIDzBxI0+WQv558lMmM=");
+    public string abcSymbols = UtilityHelpers.DecryptString("FPm9nqa6XHjrn/NfFwzIxWZRXIDzBxI0+WQv558lMmM=");
 
     public DispatcherTimer timer = new DispatcherTimer();
 

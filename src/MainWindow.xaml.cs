@@ -536,7 +536,7 @@ namespace Player
 						// Sprawdź warunek całości wyrażenia
 						if (selectedAnswer.checkboxSelected.IsChecked.Value)
 							// Dodaj informację
-							currentQuestion.userAnswer += selectedAnswer.textDummyAnswer.Text;
+							currentQuestion.userAnswer += selectedAnswer.textAnswerLetter.Text;
 					}
 				}
 
@@ -551,7 +551,7 @@ namespace Player
 						if (selectedAnswer.radiobuttonSelected.IsChecked.Value)
 							// Ustal parametr
 							currentQuestion.userAnswer =
-								selectedAnswer.textDummyAnswer.Text;
+								selectedAnswer.textAnswerLetter.Text;
 					}
 				}
 			}
@@ -717,8 +717,8 @@ namespace Player
 					}
 
 					// Ustal wartość
-					examAnswer.textDummyAnswer.Text =
-						CurrentApp.serviceToken[AnswersPanel.Children.Count].ToString();
+					examAnswer.textAnswerLetter.Text =
+						CurrentApp.abcSymbols[AnswersPanel.Children.Count].ToString();
 					// Ustal wartość
 					examAnswer.gridExamQuestion.Tag = currentQuestion;
 
@@ -728,7 +728,7 @@ namespace Player
 					{
 						// Sprawdź warunek
 						if (0 <= currentQuestion.userAnswer.IndexOf(
-							examAnswer.textDummyAnswer.Text))
+							examAnswer.textAnswerLetter.Text))
 							// Ustal parametr
 							examAnswer.checkboxSelected.IsChecked = true;
 						else
@@ -744,7 +744,7 @@ namespace Player
 					{
 						// Sprawdź warunek
 						if (0 <= currentQuestion.userAnswer.IndexOf(
-							examAnswer.textDummyAnswer.Text))
+							examAnswer.textAnswerLetter.Text))
 							// Ustal parametr
 							examAnswer.radiobuttonSelected.IsChecked = true;
 
@@ -1473,7 +1473,7 @@ namespace Player
 					{
 						// Sprawdź warunek
 						if (0 <= currentQuestion.rightAnswers.IndexOf(
-							answerGridItem.textDummyAnswer.Text))
+							answerGridItem.textAnswerLetter.Text))
 							// Wyświetl zawartość okna
 							answerGridItem.gridCheckMark.Visibility = Visibility.Visible;
 						else
