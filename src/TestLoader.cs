@@ -235,21 +235,21 @@ namespace Player {
                     // sections, then each question, then each image. Changing the read order
                     // breaks every later field.
                     ssrc.Seek(321, SeekOrigin.Begin);
-                    string fileSize = ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc);
-                    string fileSize_img = ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc);
+                    string questionCountText = ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc);
+                    string imageCountText = ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc);
                     // An unparsable count becomes 0, so the matching loop below is skipped.
-                    int include_tests = ServiceClasses.UtilityHelpers.ParseIntOrZero(fileSize);
-                    int include_images = ServiceClasses.UtilityHelpers.ParseIntOrZero(fileSize_img);
+                    int questionCount = ServiceClasses.UtilityHelpers.ParseIntOrZero(questionCountText);
+                    int imageCount = ServiceClasses.UtilityHelpers.ParseIntOrZero(imageCountText);
 
                     string testJsonString = ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc);
-                    string questionJsonString = ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc);
+                    string testletJsonString = ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc);
                     string sectionJsonString = ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc);
 
                     data_new.testInfo = JsonConvert.DeserializeObject<DataClasses.TestPackage.TestInfo>(ServiceClasses.UtilityHelpers.DecodeBase64(testJsonString, System.Text.Encoding.UTF8));
-                    data_new.testletList = JsonConvert.DeserializeObject<ObservableCollection<DataClasses.TestPackage.Testlet>>(ServiceClasses.UtilityHelpers.DecodeBase64(questionJsonString, System.Text.Encoding.UTF8));
+                    data_new.testletList = JsonConvert.DeserializeObject<ObservableCollection<DataClasses.TestPackage.Testlet>>(ServiceClasses.UtilityHelpers.DecodeBase64(testletJsonString, System.Text.Encoding.UTF8));
                     data_new.sectionList = JsonConvert.DeserializeObject<ObservableCollection<DataClasses.Section>>(ServiceClasses.UtilityHelpers.DecodeBase64(sectionJsonString, System.Text.Encoding.UTF8));
 
-                    for (int i = 0; i < include_tests; i++) {
+                    for (int i = 0; i < questionCount; i++) {
                         string dataString = ServiceClasses.UtilityHelpers.DecodeBase64(ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc), System.Text.Encoding.UTF8);
                         DataClasses.Question2 one_question = JsonConvert.DeserializeObject<DataClasses.Question2>(dataString);
                         // Images are dropped here and again in the main loop below. Image data for
@@ -258,7 +258,7 @@ namespace Player {
                         data_new_questions.Add(one_question);
                     }
 
-                    for (int i = 0; i < include_images; i++) {
+                    for (int i = 0; i < imageCount; i++) {
                         string dataString = ServiceClasses.UtilityHelpers.DecodeBase64(ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc), System.Text.Encoding.UTF8);
                         DataClasses.ContentImage one_contentImages = JsonConvert.DeserializeObject<DataClasses.ContentImage>(dataString);
                         data_new_contentImages.Add(one_contentImages);
@@ -332,7 +332,7 @@ namespace Player {
             worker.ReportProgress(10);
 
             if (CurrentApp.CurrentTest.testType == DataClasses.TestType.Version1) {
-                CurrentApp.CurrentTest.shortDescription = convertRtfToHtml5(
+                CurrentApp.CurrentTest.shortDescription = convertRtfToPlainText(
                 CurrentApp.CurrentTest.description
                 );
             } else {
@@ -435,9 +435,9 @@ namespace Player {
             // Walks the blocks backwards, because each image is replaced in place by a text
             // placeholder.
             for (int i = xamlDocument.Blocks.Count - 1; i >= 0; i--) {
-                Block paragraph = xamlDocument.Blocks.ElementAt(i);
-                if (paragraph is BlockUIContainer) {
-                    BlockUIContainer uiContainer = paragraph as BlockUIContainer;
+                Block block = xamlDocument.Blocks.ElementAt(i);
+                if (block is BlockUIContainer) {
+                    BlockUIContainer uiContainer = block as BlockUIContainer;
                     if (uiContainer.Child is Image) {
                         Image img = (Image)uiContainer.Child;
 
@@ -450,14 +450,14 @@ namespace Player {
                         one_img.SetImage((BitmapImage)img.Source);
                         CurrentApp.CurrentTest.contentImages.Add(one_img);
 
-                        TextPointer position = paragraph.ContentStart;
+                        TextPointer position = block.ContentStart;
                         TextRange range = new TextRange(position,
                                position.GetNextContextPosition(LogicalDirection.Forward));
                         range.Text = ServiceClasses.UtilityHelpers.DecryptString("QP587NASNtw=") + one_img.imageName + ServiceClasses.UtilityHelpers.DecryptString("ZrGQP28coKg=");
                     }
                 }
-                if (paragraph is Paragraph) {
-                    Paragraph one_paragraph = (Paragraph)paragraph;
+                if (block is Paragraph) {
+                    Paragraph one_paragraph = (Paragraph)block;
                     // Inlines are also visited in reverse, so that inserting a placeholder Run
                     // does not disturb the indices still to be processed.
                     for (int j = one_paragraph.Inlines.Count - 1; j >= 0; j--) {
@@ -496,10 +496,7 @@ namespace Player {
             // "C:\ab\x". The comparison ignores case, as Windows paths do.
             return target.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
-        /// <summary>
-        /// Despite the name, this returns the plain text of the RTF input.
-        /// </summary>
-        private string convertRtfToHtml5(string rtfText) {
+        private string convertRtfToPlainText(string rtfText) {
             object res = new object();
             Application.Current.Dispatcher.Invoke(new Action<object>((resObject) => {
                 RichTextBox res1 = new RichTextBox();
