@@ -1107,9 +1107,9 @@ namespace Player
 										imageElement.HorizontalAlignment = HorizontalAlignment.Left;
 										imageElement.VerticalAlignment = VerticalAlignment.Top;
 										imageElement.Width =
-											((System.Windows.Media.Imaging.BitmapImage)imageElement.Source).Width;
+											imageElement.Source.Width;
 										imageElement.Height =
-											((System.Windows.Media.Imaging.BitmapImage)imageElement.Source).Height;
+											imageElement.Source.Height;
 
 										// Utwórz zmienną
 										MainWindow mainWindow = CurrentApp.MainWindow as MainWindow;

@@ -136,11 +136,11 @@ namespace Player {
                 {
                 // A header that matches neither the recognised signature nor one of these first
                 // bytes reports -404, and the progress handler shuts the application down.
-                if (!(header4Bytes[0] == (byte)81 || header4Bytes[0] == (byte)69)) {
+                if (!(header4Bytes[0] == 81 || header4Bytes[0] == 69)) {
                     worker.ReportProgress(-404);
                     return;
                 }
-                if (header4Bytes[0] == (byte)69) {
+                if (header4Bytes[0] == 69) {
                     // The three bytes after the first are ASCII digits; subtracting 48 ('0') turns
                     // each into its value. For example, bytes '0','0','2' give 0*100 + 0*10 + 2 =
                     // 2. Only versions 1 and 2 are accepted.

@@ -82,10 +82,8 @@ namespace Player.Controls
                 int counter = 0;
                 // Needs an exam chosen in the combo box.
                 DataClasses.Exam selectedExam = examComboBox.SelectedItem as DataClasses.Exam;
-                foreach (DataClasses.Question2 questionItem in selectedExam.questions)
+                foreach (DataClasses.Question2 question in selectedExam.questions)
                 {
-                    DataClasses.Question2 question = (DataClasses.Question2)questionItem;
-
                     // Reset runs before the cap check, so questions past the cap also lose their
                     // earlier answers and marks.
                     question.userAnswer = "";
@@ -108,16 +106,10 @@ namespace Player.Controls
             else
             {
                 int counter = 0;
-                foreach (DataClasses.Exam examItem in CurrentApp.CurrentTest.exams)
+                foreach (DataClasses.Exam exam in CurrentApp.CurrentTest.exams)
                 {
-
-                    DataClasses.Exam exam = (DataClasses.Exam)examItem;
-
-                    foreach (DataClasses.Question2 questionItem in exam.questions)
+                    foreach (DataClasses.Question2 question in exam.questions)
                     {
-
-                        DataClasses.Question2 question = (DataClasses.Question2)questionItem;
-
                         foreach (DataClasses.Section section in sectionListBox.Items)
                         {
                             // Matches by section name, and only sections the user ticked count.

@@ -629,7 +629,7 @@ namespace Player.ServiceClasses
         public static string ReadFileContent(FileStream fs)
         {
             byte[] buf4bytes_l = new byte[fs.Length];
-            fs.Read(buf4bytes_l, 0, (int)buf4bytes_l.Length);
+            fs.Read(buf4bytes_l, 0, buf4bytes_l.Length);
             return BytesToString(buf4bytes_l);
         }
 /// <summary>
