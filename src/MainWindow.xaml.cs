@@ -929,7 +929,7 @@ namespace Player
 
 				// Sprawdź warunek
 				if ("" == caseStudyTextContent)
-					CaseStudyViewer.webboxCaseStudy.Visibility = Visibility.Collapsed;
+					CaseStudyViewer.gridCaseStudy.Visibility = Visibility.Collapsed;
 				else
 				{
 					// Zamień fragment tekstu
@@ -938,7 +938,7 @@ namespace Player
 						"<BODY oncontextmenu=\"return false;\">");
 
 					// Ustal parametr
-					CaseStudyViewer.webboxCaseStudy.Visibility = Visibility.Visible;
+					CaseStudyViewer.gridCaseStudy.Visibility = Visibility.Visible;
 					// Ustal wartość
 					currentQuestion.caseStudy = loadImagesFromDataExamToHTML(currentQuestion.caseStudy);
 					// Załaduj dane
@@ -947,7 +947,7 @@ namespace Player
 
 				// Sprawdź warunek
 				if ("" == examCaseStudyTextContent)
-					CaseStudyViewer.webboxExamCaseStudy.Visibility = Visibility.Collapsed;
+					CaseStudyViewer.gridExamCaseStudy.Visibility = Visibility.Collapsed;
 				else
 				{
 					// Zamień fragment tekstu
@@ -957,7 +957,7 @@ namespace Player
 						"<BODY oncontextmenu=\"return false;\">");
 
 					// Ustal parametr
-					CaseStudyViewer.webboxExamCaseStudy.Visibility = Visibility.Visible;
+					CaseStudyViewer.gridExamCaseStudy.Visibility = Visibility.Visible;
 					// Ustal wartość
 					currentQuestion.examCaseStudy =
 						loadImagesFromDataExamToHTML(currentQuestion.examCaseStudy);
