@@ -190,7 +190,7 @@ namespace Player
 					if (System.IO.File.Exists(actualVersionPath))
 					{
 						// Odczytaj wartość
-						double lastRunMilisecond = Player.ServiceClasses.UtilityHelpers.valueFromRegistryByKeyAsDouble(
+						double lastRunDate = Player.ServiceClasses.UtilityHelpers.valueFromRegistryByKeyAsDouble(
 							Player.ServiceClasses.UtilityHelpers.DecryptString("ALoF9La1s3yPYqtVEW3JuA=="));
 
 						// Odczytaj dane
@@ -198,14 +198,14 @@ namespace Player
 							Player.ServiceClasses.UtilityHelpers.DecryptString("RRbHxqauJVfC0g2uwg1vKA=="));
 
 						// Utwórz zmienną
-						double curentRunMilisecond = UtilityHelpers.DateToInt(DateTime.Now);
+						double currentRunDate = UtilityHelpers.DateToInt(DateTime.Now);
 						// Ustal wartość
 						Player.ServiceClasses.UtilityHelpers.setRegistryValueAsDouble(
 							Player.ServiceClasses.UtilityHelpers.DecryptString("ALoF9La1s3yPYqtVEW3JuA=="),
-							curentRunMilisecond);
+							currentRunDate);
 
 						// Sprawdź warunek
-						if (lastRunMilisecond != curentRunMilisecond)
+						if (lastRunDate != currentRunDate)
 						{
 							// Wyświetl okno informacji
 							if (System.Windows.MessageBox.Show(Player.ServiceClasses.UtilityHelpers.DecryptString(
@@ -235,18 +235,18 @@ namespace Player
 			try
 			{
 				// Utwórz obiekt
-				RoutedCommand newCmd1 = new RoutedCommand();
+				RoutedCommand selectCommand = new RoutedCommand();
 				// Przypisz skrót klawiszowy
-				newCmd1.InputGestures.Add(new KeyGesture(Key.A, ModifierKeys.Control));
+				selectCommand.InputGestures.Add(new KeyGesture(Key.A, ModifierKeys.Control));
 				// Dodaj powiązanie polecenia
-				this.CommandBindings.Add(new CommandBinding(newCmd1, Window_SelectCommand));
+				this.CommandBindings.Add(new CommandBinding(selectCommand, Window_SelectCommand));
 
 				// Utwórz obiekt
-				RoutedCommand newCmd2 = new RoutedCommand();
+				RoutedCommand copyCommand = new RoutedCommand();
 				// Przypisz skrót klawiszowy
-				newCmd2.InputGestures.Add(new KeyGesture(Key.C, ModifierKeys.Control));
+				copyCommand.InputGestures.Add(new KeyGesture(Key.C, ModifierKeys.Control));
 				// Dodaj powiązanie polecenia
-				this.CommandBindings.Add(new CommandBinding(newCmd2, Window_CopyCommand));
+				this.CommandBindings.Add(new CommandBinding(copyCommand, Window_CopyCommand));
 			}
 			catch (System.Exception)
 			{
