@@ -567,11 +567,11 @@ namespace Player.ServiceClasses
         public static DataClasses.DocumentHolder CreateDocumentFromXaml(string text, string dataFormat = null)
         {
             dataFormat = (dataFormat == null) ? DataFormats.XamlPackage : dataFormat;
-            RichTextBox fd=new RichTextBox();
-            SetRichTextContent(fd, text, dataFormat);
-            DataClasses.DocumentHolder taskIO = new DataClasses.DocumentHolder();
-            taskIO.set(fd.Document);
-            return taskIO;
+            RichTextBox box=new RichTextBox();
+            SetRichTextContent(box, text, dataFormat);
+            DataClasses.DocumentHolder documentHolder = new DataClasses.DocumentHolder();
+            documentHolder.set(box.Document);
+            return documentHolder;
         }
         /// <summary>
         /// Keeps only the text between the first start marker and the end marker, inclusive. It
