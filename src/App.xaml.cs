@@ -28,7 +28,7 @@ namespace Player
     public AppState CurrentState = AppState.Running;
     public int CurrentIndex = -1;
     public Test CurrentTest = new Test();
-    public TestLoader dataExam = new TestLoader();
+    public TestLoader testLoader = new TestLoader();
     public string abcSymbols = UtilityHelpers.DecryptString("FPm9nqa6XHjrn/NfFwzIxWZRXIDzBxI0+WQv558lMmM=");
 
     public DispatcherTimer timer = new DispatcherTimer();

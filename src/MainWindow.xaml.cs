@@ -150,7 +150,7 @@ namespace Player
 			// Sprawdź czy istnieje plik
 			if (System.IO.File.Exists(CurrentApp._lastSelectedExamPath))
 				// Wczytaj dane
-				CurrentApp.dataExam.LoadDataFromFile(CurrentApp._lastSelectedExamPath);
+				CurrentApp.testLoader.LoadDataFromFile(CurrentApp._lastSelectedExamPath);
 			else
 			{
 				// Utwórz obiekt
@@ -168,7 +168,7 @@ namespace Player
 					// Ustal parametr
 					CurrentApp._lastSelectedExamPath = openFileDialog.FileName;
 					// Wczytaj dane
-					CurrentApp.dataExam.LoadDataFromFile(CurrentApp._lastSelectedExamPath);
+					CurrentApp.testLoader.LoadDataFromFile(CurrentApp._lastSelectedExamPath);
 				}
 				else
 				{
