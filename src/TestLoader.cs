@@ -260,8 +260,8 @@ namespace Player {
 
                     for (int i = 0; i < imageCount; i++) {
                         string dataString = ServiceClasses.UtilityHelpers.DecodeBase64(ServiceClasses.UtilityHelpers.ReadLengthPrefixedString(ssrc), System.Text.Encoding.UTF8);
-                        DataClasses.ContentImage one_contentImages = JsonConvert.DeserializeObject<DataClasses.ContentImage>(dataString);
-                        data_new_contentImages.Add(one_contentImages);
+                        DataClasses.ContentImage one_contentImage = JsonConvert.DeserializeObject<DataClasses.ContentImage>(dataString);
+                        data_new_contentImages.Add(one_contentImage);
                     }
                 }
                 worker.ReportProgress(5);
@@ -288,18 +288,18 @@ namespace Player {
                 CurrentApp.CurrentTest.sections = data_new.sectionList;
                 CurrentApp.CurrentTest.contentImages = data_new_contentImages;
 
-                foreach (DataClasses.TestPackage.Testlet one_test in data_new.testletList) {
+                foreach (DataClasses.TestPackage.Testlet one_testlet in data_new.testletList) {
                     DataClasses.Exam one_exam = new DataClasses.Exam {
-                        id = one_test.id,
-                        name = one_test.name,
-                        testId = one_test.testId,
-                        caseStudy = one_test.caseStudy,
+                        id = one_testlet.id,
+                        name = one_testlet.name,
+                        testId = one_testlet.testId,
+                        caseStudy = one_testlet.caseStudy,
                         questions = new ObservableCollection<DataClasses.Question2>(),
                     };
                     // Questions keep the order of the testlet's id list. An id with no matching
                     // question is skipped, and if several questions share an id, only the first is
                     // used.
-                    foreach (int one_question_id in one_test.questions) {
+                    foreach (int one_question_id in one_testlet.questions) {
                         foreach (DataClasses.Question2 one_question in data_new_questions)
                             if (one_question.id == one_question_id) {
                                 // The HTML question text is converted to plain text for display
@@ -382,18 +382,18 @@ namespace Player {
                         if (CurrentApp.CurrentTest.testType == DataClasses.TestType.Version1) {
                             object res = new object();
                             Application.Current.Dispatcher.Invoke(new Action<object>((resObject) => {
-                                RichTextBox res1 = new RichTextBox();
-                                ServiceClasses.UtilityHelpers.SetRichTextContent(res1, one_question.question, null);
-                                res = ServiceClasses.UtilityHelpers.GetRichTextContent(res1, DataFormats.Text);
+                                RichTextBox box = new RichTextBox();
+                                ServiceClasses.UtilityHelpers.SetRichTextContent(box, one_question.question, null);
+                                res = ServiceClasses.UtilityHelpers.GetRichTextContent(box, DataFormats.Text);
                             }), res); // get plain text
                             // Newlines are flattened so the text fits on a single line; for
                             // example, "a\r\nb" becomes "a b".
                             one_question.questionAsText = (res as string).Replace("\r", "").Replace("\n", " ").Replace("  ", " ");
 
                             Application.Current.Dispatcher.Invoke(new Action<object>((resObject) => {
-                                RichTextBox res1 = new RichTextBox();
-                                ServiceClasses.UtilityHelpers.SetRichTextContent(res1, one_question.caseStudy, null);
-                                res = ServiceClasses.UtilityHelpers.GetRichTextContent(res1, DataFormats.Text);
+                                RichTextBox box = new RichTextBox();
+                                ServiceClasses.UtilityHelpers.SetRichTextContent(box, one_question.caseStudy, null);
+                                res = ServiceClasses.UtilityHelpers.GetRichTextContent(box, DataFormats.Text);
                             }), res); // get plain text
                             one_question.shortCaseStudy = res as string;
 
@@ -499,9 +499,9 @@ namespace Player {
         private string convertRtfToPlainText(string rtfText) {
             object res = new object();
             Application.Current.Dispatcher.Invoke(new Action<object>((resObject) => {
-                RichTextBox res1 = new RichTextBox();
-                ServiceClasses.UtilityHelpers.SetRichTextContent(res1, rtfText, null);
-                res = ServiceClasses.UtilityHelpers.GetRichTextContent(res1, DataFormats.Text);
+                RichTextBox box = new RichTextBox();
+                ServiceClasses.UtilityHelpers.SetRichTextContent(box, rtfText, null);
+                res = ServiceClasses.UtilityHelpers.GetRichTextContent(box, DataFormats.Text);
             }), res);
             return res.ToString();
         }
